@@ -10,7 +10,7 @@ namespace Dolinay
     /// <summary>
     /// DriveEventArgs contains the drive letter that raised the event
     /// </summary>
-    public class DriveDetectorEventArgs : EventArgs
+    public partial class DriveDetectorEventArgs : EventArgs
     {
         /// <summary>
         /// Both fields stay null until set, and neither setter checks its value, so handlers must

@@ -5,7 +5,7 @@ namespace Dolinay
     /// <summary>
     /// Data for drive events. Cancel and HookQueryRemove start false, and Drive starts empty.
     /// </summary>
-    public class DriveDetectorEventArgs : EventArgs
+    public partial class DriveDetectorEventArgs : EventArgs
     {
         public DriveDetectorEventArgs() {
             Cancel = false;
@@ -13,7 +13,6 @@ namespace Dolinay
             HookQueryRemove = false;
         }
         public bool Cancel;
-        public string Drive;
         public bool HookQueryRemove;
     }
 }

@@ -169,9 +169,9 @@ namespace DraroRio
 
         public ArrayList m_OrigRcptList;
 
-        private string m_strConfigPath1a = @"PIX\SYSTEM";
-        private string m_strConfigPath1b = @"PIX\IMAGES";
-        private string m_strConfigFileName = @"PIX\SYSTEM\Raptor.cfg";
+        private string m_strConfigPath1a = Path.Combine("PIX", "SYSTEM");
+        private string m_strConfigPath1b = Path.Combine("PIX", "IMAGES");
+        private string m_strConfigFileName = Path.Combine("PIX", "SYSTEM", "Raptor.cfg");
         public ArrayList m_strRemovableDriveList;
         public bool m_bConfigLinkedToFlashDrive;
         public string m_strCurrentRemovableDrive;
