@@ -41,7 +41,6 @@ namespace DraroRio
         internal ListView m_lvCameras;
         internal ToolStripMenuItem m_miOpen;
         internal ToolStripMenuItem m_miSaveAs;
-        internal ToolStripMenuItem m_miLoadFlash;
         internal ToolStripMenuItem m_miSaveFlash;
 
         public Form1()
@@ -77,10 +76,10 @@ namespace DraroRio
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
             m_miOpen = new ToolStripMenuItem("&Open...", null, delegate { LoadWith(m_Config.ReadConfigFileCopy); });
             m_miSaveAs = new ToolStripMenuItem("Save &As...", null, delegate { m_Config.SaveConfigFileCopy(); });
-            m_miLoadFlash = new ToolStripMenuItem("&Load from removable drive", null, delegate { LoadFromDrive(null); });
+            ToolStripMenuItem miLoadFlash = new ToolStripMenuItem("&Load from removable drive", null, delegate { LoadFromDrive(null); });
             m_miSaveFlash = new ToolStripMenuItem("Save to &removable drive", null, delegate { m_Config.SaveConfigFileToFlash(); });
             file.DropDownItems.AddRange(new ToolStripItem[] { m_miOpen, m_miSaveAs, new ToolStripSeparator(),
-                m_miLoadFlash, m_miSaveFlash, new ToolStripSeparator(),
+                miLoadFlash, m_miSaveFlash, new ToolStripSeparator(),
                 new ToolStripMenuItem("E&xit", null, delegate { Close(); }) });
             menu.Items.Add(file);
             MainMenuStrip = menu;
@@ -380,6 +379,15 @@ namespace DraroRio
             AddSetting("UDP key", "m_UdpKey");
         }
 
+        private static Button NewButton(string strText, int x, int y, int iWidth, EventHandler onClick)
+        {
+            Button btn = new Button();
+            btn.Text = strText;
+            btn.SetBounds(x, y, iWidth, 26);
+            btn.Click += onClick;
+            return btn;
+        }
+
         private void BuildRecipients(int x, int y)
         {
             Label lbl = new Label();
@@ -389,10 +397,7 @@ namespace DraroRio
             m_txtRcpt.SetBounds(x + 165, y, 180, 24);
             m_lstRcpt = new ListBox();
             m_lstRcpt.SetBounds(x + 165, y + 28, 180, 80);
-            Button btnAdd = new Button();
-            btnAdd.Text = "Add";
-            btnAdd.SetBounds(x, y + 28, 75, 26);
-            btnAdd.Click += delegate
+            Button btnAdd = NewButton("Add", x, y + 28, 75, delegate
             {
                 if (m_txtRcpt.Text.Length > 0)
                 {
@@ -400,18 +405,15 @@ namespace DraroRio
                     m_txtRcpt.Text = "";
                     ShowRecipients();
                 }
-            };
-            Button btnRemove = new Button();
-            btnRemove.Text = "Remove";
-            btnRemove.SetBounds(x, y + 58, 75, 26);
-            btnRemove.Click += delegate
+            });
+            Button btnRemove = NewButton("Remove", x, y + 58, 75, delegate
             {
                 if (m_lstRcpt.SelectedIndex >= 0)
                 {
                     m_Config.m_RcptList.RemoveAt(m_lstRcpt.SelectedIndex);
                     ShowRecipients();
                 }
-            };
+            });
             m_Page.Controls.AddRange(new Control[] { lbl, m_txtRcpt, m_lstRcpt, btnAdd, btnRemove });
             m_Fillers.Add((Action)ShowRecipients);
         }
@@ -447,19 +449,6 @@ namespace DraroRio
             m_txtCotaTrace.SetBounds(10, 10 + m_iRow * ROW_HEIGHT, 345, 220);
 
             int x = 10 + COLUMN_WIDTH;
-            Button btnConnect = new Button();
-            btnConnect.Text = "Connect";
-            btnConnect.Name = "btnCotaConnect";
-            btnConnect.SetBounds(x, 10, 110, 26);
-            btnConnect.Click += delegate { CotaConnect(); };
-            Button btnDownload = new Button();
-            btnDownload.Text = "Download";
-            btnDownload.SetBounds(x + 117, 10, 110, 26);
-            btnDownload.Click += delegate { CotaDownload(); };
-            Button btnUpload = new Button();
-            btnUpload.Text = "Upload";
-            btnUpload.SetBounds(x + 234, 10, 110, 26);
-            btnUpload.Click += delegate { CotaUpload(); };
 
             m_lvCameras = new ListView();
             m_lvCameras.View = View.Details;
@@ -469,7 +458,10 @@ namespace DraroRio
             m_lvCameras.Columns.Add("Folder", 120);
             m_lvCameras.Columns.Add("Camera", 215);
             m_lvCameras.SetBounds(x, 44, 345, 380);
-            m_Page.Controls.AddRange(new Control[] { m_txtCotaTrace, btnConnect, btnDownload, btnUpload, m_lvCameras });
+            m_Page.Controls.AddRange(new Control[] { m_txtCotaTrace, m_lvCameras,
+                NewButton("Connect", x, 10, 110, delegate { CotaConnect(); }),
+                NewButton("Download", x + 117, 10, 110, delegate { CotaDownload(); }),
+                NewButton("Upload", x + 234, 10, 110, delegate { CotaUpload(); }) });
         }
 
         public void ShowCotaTrace(string strText)
@@ -521,20 +513,22 @@ namespace DraroRio
         internal void CotaDownload()
         {
             RemoteRaptorDirectory dir = SelectedCamera();
-            if (dir == null || !ConfirmDiscard())
+            if (dir == null)
             {
                 return;
             }
-            string strTemp = Path.GetTempPath();
-            if (!m_Cota.DownloadTempFileFromRemote(dir.m_SubdirName, dir.m_LiteralRaptorCfgName, strTemp))
+            LoadWith(delegate
             {
-                ShowCotaTraceLine(string.Format("DOWNLOAD FAILED: {0}", m_Cota.m_strErr));
-                return;
-            }
-            m_Config.ResetObject();
-            m_Config.ReadConfigFile(new StreamReader(strTemp + dir.m_LiteralRaptorCfgName));
-            ShowConfig();
-            ShowCotaTraceLine(string.Format("Config of {0} downloaded: {1}", dir.m_SubdirName, m_Cota.m_strErr));
+                string strTemp = Path.GetTempPath();
+                if (!m_Cota.DownloadTempFileFromRemote(dir.m_SubdirName, dir.m_LiteralRaptorCfgName, strTemp))
+                {
+                    ShowCotaTraceLine(string.Format("DOWNLOAD FAILED: {0}", m_Cota.m_strErr));
+                    return false;
+                }
+                m_Config.ResetObject();
+                ShowCotaTraceLine(string.Format("Config of {0} downloaded: {1}", dir.m_SubdirName, m_Cota.m_strErr));
+                return m_Config.ReadConfigFile(new StreamReader(strTemp + dir.m_LiteralRaptorCfgName));
+            });
         }
 
         /// <summary>
