@@ -12,7 +12,7 @@ namespace DraroRio.Tests
 {
     /// <summary>
     /// A real FTP server (Debian's python3-pyftpdlib) on this machine's loopback, serving two
-    /// camera folders with config files and one folder without.
+    /// camera folders with config files, one folder without and one whose config can't be downloaded.
     /// </summary>
     public sealed class FtpServer : IDisposable
     {
@@ -25,6 +25,8 @@ namespace DraroRio.Tests
             Ui.WriteConfig(Path.Combine(m_strRoot, "cam1", "RAPTOR.CFG"), "North gate");
             Ui.WriteConfig(Path.Combine(m_strRoot, "cam2", "Raptor.cfg"), "Barn door", 42);
             Directory.CreateDirectory(Path.Combine(m_strRoot, "empty"));
+            // Listed as a name ending in " RAPTOR.CFG", so the scan asks for RAPTOR.CFG, which isn't there.
+            Ui.WriteConfig(Path.Combine(m_strRoot, "backup", "old RAPTOR.CFG"), "Old copy");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             m_iPort = ((IPEndPoint)probe.LocalEndpoint).Port;

@@ -480,6 +480,7 @@ namespace DraroRio
             m_OrigUdpKey = "-1";
             m_OrigFtpUseSingleFilename = TriBool.Null;
             m_OrigFtpSingleFilename = "-1";
+            m_OrigFtpPath = "-1";
             m_OrigCotaCycle = CotaUpdateCycle.Null;
             m_OrigCotaAddr = "-1";
             m_OrigCotaUser = "-1";
@@ -657,7 +658,7 @@ namespace DraroRio
 
         public bool ReadConfigFile(StreamReader CfgStream)
         {
-            m_bScheduleTable.Initialize();
+            Array.Clear(m_bScheduleTable, 0, m_bScheduleTable.Length);
             m_bUnenciphered = false;
             Application.UseWaitCursor = true;
             Application.DoEvents();
@@ -675,1031 +676,1037 @@ namespace DraroRio
             }
 
             int i = 0;
-            while ((Instring = CfgStream.ReadLine()) != null)
+            try
             {
-                if (Instring.CompareTo("CFGV=2") == 0)
+                while ((Instring = CfgStream.ReadLine()) != null)
                 {
-                    m_bUnenciphered = true;
-                }
-                workString = Cipher(Instring, false, i++);
-                if (workString != null)
-                {
-                    iEQ = workString.IndexOf('=');
-                    if (iEQ >= 1)
+                    if (Instring.CompareTo("CFGV=2") == 0)
                     {
-                        e = new KeyValuePair<string, string>(workString.Substring(0, iEQ), workString.Substring(iEQ + 1));
-                        tryResult = int.TryParse(e.Value, out iValue);
-                        bool bSecret = IsSecretKey(e.Key);
-                        Console.Write("Keyword:{0}  Value:{1} ", e.Key, bSecret ? "****" : e.Value);
-                        if (tryResult && !bSecret)
+                        m_bUnenciphered = true;
+                    }
+                    workString = Cipher(Instring, false, i++);
+                    if (workString != null)
+                    {
+                        iEQ = workString.IndexOf('=');
+                        if (iEQ >= 1)
                         {
-                            Console.Write("(Numeric={0}) ", iValue);
-                        }
-                        else if (!tryResult)
-                        {
-                            Console.Write("(Non-numeric) ");
-                        }
-                        if (e.Key.CompareTo("H63.ADO") == 0)
-                        {
-                            Console.Write("Processing H63.ADO key ... ");
-                            if (tryResult && iValue > 5000)
+                            e = new KeyValuePair<string, string>(workString.Substring(0, iEQ), workString.Substring(iEQ + 1));
+                            tryResult = int.TryParse(e.Value, out iValue);
+                            bool bSecret = IsSecretKey(e.Key);
+                            Console.Write("Keyword:{0}  Value:{1} ", e.Key, bSecret ? "****" : e.Value);
+                            if (tryResult && !bSecret)
                             {
-                                m_iOrigAllowDebugOutput = m_iAllowDebugOutput = 1;
+                                Console.Write("(Numeric={0}) ", iValue);
                             }
-                            else
+                            else if (!tryResult)
                             {
-                                m_iOrigAllowDebugOutput = m_iAllowDebugOutput = 0;
+                                Console.Write("(Non-numeric) ");
                             }
-                            Console.WriteLine("OK ({0})", iValue);
-                        }
-                        else if (e.Key.CompareTo("FileSource") == 0)
-                        {
-                            Console.Write("Processing FileSource key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(FileSource), iValue))
+                            if (e.Key.CompareTo("H63.ADO") == 0)
                             {
-                                m_OrigFileSource = m_FileSource = (FileSource)iValue;
-                                Console.WriteLine("OK ({0})", m_FileSource);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("Stamp") == 0)
-                        {
-                            Console.Write("Processing Stamp key ... ");
-                            if (e.Value != null)
-                            {
-                                m_Stamp = m_OrigStamp = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("ActiveSchedule") == 0)
-                        {
-                            Console.Write("Processing ActiveSchedule key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(ActiveSchedule), iValue))
-                            {
-                                m_OrigActiveSchedule = m_ActiveSchedule = (ActiveSchedule)iValue;
-                                Console.WriteLine("OK ({0})", m_ActiveSchedule);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("Schedule") == 0)
-                        {
-                            Console.Write("Processing Schedule key ... ");
-                            ArrayList X = ParseValuesInt(e.Value);
-                            int[] parray = (int[])(X.ToArray(typeof(int)));
-                            if (parray.Length < 4)
-                            {
-                                Console.WriteLine("{0} is an illegal string", e.Value);
-                            }
-                            else
-                            {
-                                int iDay = parray[0];
-                                int Tj = 0;
-                                for (int n = 3; n > 0; n--)
+                                Console.Write("Processing H63.ADO key ... ");
+                                if (tryResult && iValue > 5000)
                                 {
-                                    int parraybyte = parray[n];
-                                    for (int j = 0; j < 16; j++)
+                                    m_iOrigAllowDebugOutput = m_iAllowDebugOutput = 1;
+                                }
+                                else
+                                {
+                                    m_iOrigAllowDebugOutput = m_iAllowDebugOutput = 0;
+                                }
+                                Console.WriteLine("OK ({0})", iValue);
+                            }
+                            else if (e.Key.CompareTo("FileSource") == 0)
+                            {
+                                Console.Write("Processing FileSource key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(FileSource), iValue))
+                                {
+                                    m_OrigFileSource = m_FileSource = (FileSource)iValue;
+                                    Console.WriteLine("OK ({0})", m_FileSource);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("Stamp") == 0)
+                            {
+                                Console.Write("Processing Stamp key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_Stamp = m_OrigStamp = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("ActiveSchedule") == 0)
+                            {
+                                Console.Write("Processing ActiveSchedule key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(ActiveSchedule), iValue))
+                                {
+                                    m_OrigActiveSchedule = m_ActiveSchedule = (ActiveSchedule)iValue;
+                                    Console.WriteLine("OK ({0})", m_ActiveSchedule);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("Schedule") == 0)
+                            {
+                                Console.Write("Processing Schedule key ... ");
+                                ArrayList X = ParseValuesInt(e.Value);
+                                int[] parray = (int[])(X.ToArray(typeof(int)));
+                                if (parray.Length < 4)
+                                {
+                                    Console.WriteLine("{0} is an illegal string", e.Value);
+                                }
+                                else
+                                {
+                                    int iDay = parray[0];
+                                    int Tj = 0;
+                                    for (int n = 3; n > 0; n--)
                                     {
-                                        if ((parraybyte & 0x01) != 0)
+                                        int parraybyte = parray[n];
+                                        for (int j = 0; j < 16; j++)
                                         {
-                                            m_bScheduleTable[iDay, Tj] = true;
+                                            if ((parraybyte & 0x01) != 0)
+                                            {
+                                                m_bScheduleTable[iDay, Tj] = true;
+                                            }
+                                            else
+                                            {
+                                                m_bScheduleTable[iDay, Tj] = false;
+                                            }
+                                            m_bOrigScheduleTable[iDay, Tj] = m_bScheduleTable[iDay, Tj];
+                                            Tj++;
+                                            parraybyte = parraybyte >> 1;
                                         }
-                                        else
-                                        {
-                                            m_bScheduleTable[iDay, Tj] = false;
-                                        }
-                                        m_bOrigScheduleTable[iDay, Tj] = m_bScheduleTable[iDay, Tj];
-                                        Tj++;
-                                        parraybyte = parraybyte >> 1;
                                     }
+                                    Console.Write("OK ");
+                                    for (int Ti = 0; Ti < parray.Length; Ti++)
+                                    {
+                                        Console.Write("{0} ", parray[Ti]);
+                                    }
+                                    Console.WriteLine("");
                                 }
-                                Console.Write("OK ");
-                                for (int Ti = 0; Ti < parray.Length; Ti++)
+                            }
+                            else if (e.Key.CompareTo("TriggerMode") == 0)
+                            {
+                                Console.Write("Processing TriggerMode key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriggerMode), iValue))
                                 {
-                                    Console.Write("{0} ", parray[Ti]);
+                                    m_OrigTriggerMode = m_TriggerMode = (TriggerMode)iValue;
+                                    Console.WriteLine("OK ({0})", m_TriggerMode);
                                 }
-                                Console.WriteLine("");
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TriggerDelay") == 0)
+                            {
+                                Console.Write("Processing TriggerDelay key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 1439)
+                                {
+                                    m_iOrigDelayHr = m_iDelayHr = iValue / 60;
+                                    m_iOrigDelayMin = m_iDelayMin = iValue % 60;
+                                    Console.WriteLine("OK ({0} = {1}:{2})", iValue, m_iDelayHr, m_iDelayMin);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("SensorID") == 0)
+                            {
+                                Console.Write("Processing SensorID key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(WirelessSensorIDs), iValue))
+                                {
+                                    m_OrigSensorID = m_SensorID = (WirelessSensorIDs)iValue;
+                                    Console.WriteLine("OK ({0})", m_SensorID);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("DeviceType") == 0)
+                            {
+                                Console.Write("Processing DeviceType key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(DeviceTypes), iValue))
+                                {
+                                    m_OrigDeviceType = m_DeviceType = (DeviceTypes)iValue;
+                                    Console.WriteLine("OK ({0})", m_DeviceType);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TLMode") == 0)
+                            {
+                                Console.Write("Processing TLMode key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TLMode), iValue))
+                                {
+                                    m_OrigTLMode = m_TLMode = (TLMode)iValue;
+                                    Console.WriteLine("OK ({0})", m_TLMode);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TLIntervalHour") == 0)
+                            {
+                                Console.Write("Processing TLIntervalHour key ... ");
+                                if (tryResult && iValue >= 1 && iValue <= 12)
+                                {
+                                    m_iOrigTLIntervalHr = m_iTLIntervalHr = iValue;
+                                    Console.WriteLine("OK ({0})", m_iTLIntervalHr);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TLIntervalMin") == 0)
+                            {
+                                Console.Write("Processing TLIntervalMin key ... ");
+                                if (tryResult && (iValue == 10 || iValue == 20 || iValue == 30))
+                                {
+                                    m_iOrigTLIntervalMin = m_iTLIntervalMin = iValue;
+                                    Console.WriteLine("OK ({0})", m_iTLIntervalMin);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TLStartSpec") == 0)
+                            {
+                                Console.Write("Processing TLStartSpec key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigTLStartSpec = m_TLStartSpec = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_TLStartSpec);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TLStartDay") == 0)
+                            {
+                                Console.Write("Processing TLStartDay key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 6)
+                                {
+                                    m_iOrigTLStartDay = m_iTLStartDay = iValue;
+                                    Console.WriteLine("OK ({0})", m_iTLStartDay);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TLStartHour") == 0)
+                            {
+                                Console.Write("Processing TLStartHour key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 23)
+                                {
+                                    m_iOrigTLStartHour = m_iTLStartHour = iValue;
+                                    Console.WriteLine("OK ({0})", m_iTLStartHour);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TLStartMin") == 0)
+                            {
+                                Console.Write("Processing TLStartMin key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 59)
+                                {
+                                    m_iOrigTLStartMin = m_iTLStartMin = iValue;
+                                    Console.WriteLine("OK ({0})", m_iTLStartMin);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TriggerEmailType") == 0)
+                            {
+                                Console.Write("Processing TriggerEmailType key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriggerEmailType), iValue))
+                                {
+                                    m_OrigTriggerEmailType = m_TriggerEmailType = (TriggerEmailType)iValue;
+                                    Console.WriteLine("OK ({0})", m_TriggerEmailType);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("EmailFmt") == 0)
+                            {
+                                Console.Write("Processing EmailFmt key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(EmailFmt), iValue))
+                                {
+                                    m_OrigEmailFormat = m_EmailFormat = (EmailFmt)iValue;
+                                    Console.WriteLine("OK ({0})", m_EmailFormat);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("StatEmail") == 0)
+                            {
+                                Console.Write("Processing StatEmail key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(StatEmail), iValue))
+                                {
+                                    m_OrigStatEmail = m_StatEmail = (StatEmail)iValue;
+                                    Console.WriteLine("OK ({0})", m_StatEmail);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("StatHour") == 0)
+                            {
+                                Console.Write("Processing StatHour key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 23)
+                                {
+                                    m_iOrigStatHour = m_iStatHour = iValue;
+                                    Console.WriteLine("OK ({0})", m_iStatHour);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("StatDay") == 0)
+                            {
+                                Console.Write("Processing StatDay key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 6)
+                                {
+                                    m_iOrigStatDay = m_iStatDay = iValue;
+                                    Console.WriteLine("OK ({0})", m_iStatDay);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("LED") == 0)
+                            {
+                                Console.Write("Processing LED key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigLedIndicator = m_LedIndicator = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_LedIndicator);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("QChan") == 0)
+                            {
+                                Console.Write("Processing QChan key ... ");
+                                if (tryResult && iValue >= 1 && iValue <= 1920)
+                                {
+                                    m_iQualtronChannelNum = m_iOrigQualtronChannelNum = iValue;
+                                    Console.WriteLine("OK ({0})", m_iQualtronChannelNum);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("BridgeTimeout") == 0)
+                            {
+                                Console.Write("Processing BridgeTimeout key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 600)
+                                {
+                                    m_iBridgeTimeout = m_iOrigBridgeTimeout = iValue;
+                                    Console.WriteLine("OK ({0})", m_iBridgeTimeout);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("StartupEmail") == 0)
+                            {
+                                Console.Write("Processing StartupEmail key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigStartupEmail = m_StartupEmail = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_StartupEmail);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("TrigCamDisable") == 0)
+                            {
+                                Console.Write("Processing TrigCamDisable key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TrigCamDisable), iValue))
+                                {
+                                    m_OrigTrigCamDisable = m_TrigCamDisable = (TrigCamDisable)iValue;
+                                    Console.WriteLine("OK ({0})", m_TrigCamDisable);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("PeriphPower") == 0)
+                            {
+                                Console.Write("Processing PeriphPowerStartup key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigPeriphPowerOnStartup = m_PeriphPowerOnStartup = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_PeriphPowerOnStartup);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("CameraID") == 0)
+                            {
+                                Console.Write("Processing CameraID key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 99)
+                                {
+                                    m_iOrigCameraID = m_iCameraID = iValue;
+                                    Console.WriteLine("OK ({0})", m_iCameraID);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("AGCTime") == 0)
+                            {
+                                Console.Write("Processing AGCTime key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= 6000)
+                                {
+                                    m_iOrigAgcTimeMs = m_iAgcTimeMs = iValue;
+                                    Console.WriteLine("OK ({0})", m_iAgcTimeMs);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("MinBattery") == 0)
+                            {
+                                Console.Write("Processing MinBattery key ... ");
+                                if (tryResult && iValue >= 100 && iValue <= 119)
+                                {
+                                    m_iOrigMinTenthVolts = m_iMinTenthVolts = iValue;
+                                    Console.WriteLine("OK ({0})", m_iMinTenthVolts);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("ImageRes") == 0)
+                            {
+                                Console.Write("Processing ImageRes key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(ImageResolution), iValue))
+                                {
+                                    m_OrigImageRes = m_ImageRes = (ImageResolution)iValue;
+                                    Console.WriteLine("OK ({0})", m_ImageRes);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("DvrVidMode") == 0)
+                            {
+                                Console.Write("Processing DvrVidMode key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(DvrVideoDurationMode), iValue))
+                                {
+                                    m_OrigDvrVidDurationMode = m_DvrVidDurationMode = (DvrVideoDurationMode)iValue;
+                                    Console.WriteLine("OK ({0})", m_DvrVidDurationMode);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("DvrVidDuration") == 0)
+                            {
+                                Console.Write("Processing DvrVidDuration key ... ");
+                                if (tryResult && iValue >= 30 && iValue <= 600)
+                                {
+                                    m_iOrigDvrVidDurationMin = m_iDvrVidDurationMin = iValue / 60;
+                                    m_iOrigDvrVidDurationSec = m_iDvrVidDurationSec = iValue % 60;
+                                    Console.WriteLine("OK ({0} = {1}:{2})", iValue, m_iDvrVidDurationMin, m_iDvrVidDurationSec);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if ( e.Key.CompareTo("DvrVidFps") == 0)
+                            {
+                                Console.Write("Processing DvrVidFps key ... ");
+                                if (tryResult && iValue >= 5 && iValue <= 30)
+                                {
+                                    m_iOrigDvrVidFps = m_iDvrVidFps = iValue;
+                                    Console.WriteLine("OK ({0})", m_iDvrVidFps);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("DvrVidFormat") == 0)
+                            {
+                                Console.Write("Processing DvrVidFormat key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(DvrVideoFormat), iValue))
+                                {
+                                    m_OrigDvrVidFormat = m_DvrVidFormat = (DvrVideoFormat)iValue;
+                                    Console.WriteLine("OK ({0})", m_DvrVidFormat);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("CameraDescrip") == 0)
+                            {
+                                Console.Write("Processing CameraDescrip key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_CameraDescrip = m_OrigCameraDescrip = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("CameraAddress") == 0)
+                            {
+                                Console.Write("Processing CameraAddress key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_CamAddress = m_OrigCamAddress = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("GatewayAddress") == 0)
+                            {
+                                Console.Write("Processing GatewayAddress key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_GatewayAddress = m_OrigGatewayAddress = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("CloudAddress") == 0)
+                            {
+                                Console.Write("Processing CloudAddress key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_CloudAddress = m_OrigCloudAddress = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("TxpFtp") == 0)
+                            {
+                                Console.Write("Processing TxpFtp key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigTxProtocolFtp = m_TxProtocolFtp = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_TxProtocolFtp);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("APNAddr") == 0)
+                            {
+                                Console.Write("Processing APNAddr key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_ApnAddr = m_OrigApnAddr = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("APNUser") == 0)
+                            {
+                                Console.Write("Processing APNUser key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_ApnUser = m_OrigApnUser = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("APNPw") == 0)
+                            {
+                                Console.Write("Processing APNPw key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_ApnPw = m_OrigApnPw = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("WifiSSID") == 0)
+                            {
+                                Console.Write("Processing WifiSSID key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_WifiSSID = m_OrigWifiSSID = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("WifiSecurity") == 0)
+                            {
+                                Console.Write("Processing WifiSecurity key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(WifiSecurityMode), iValue))
+                                {
+                                    m_OrigWifiSecurity = m_WifiSecurity = (WifiSecurityMode)iValue;
+                                    Console.WriteLine("OK ({0})", m_WifiSecurity);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value",e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("WifiKey") == 0)
+                            {
+                                Console.Write("Processing WifiKey key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_WifiKey = m_OrigWifiKey = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("WifiTimeServ1") == 0)
+                            {
+                                Console.Write("Processing WifiTimeServ1 key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_WifiTimeServer1 = m_OrigWifiTimeServer1 = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("WifiTimeServ2") == 0)
+                            {
+                                Console.Write("Processing WifiTimeServ2 key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_WifiTimeServer2 = m_OrigWifiTimeServer2 = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("WifiTZ") == 0)
+                            {
+                                Console.Write("Processing WifiTZ key ... ");
+                                if (tryResult && iValue >= -12 && iValue <= 12)
+                                {
+                                    m_iOrigWifiTZ = m_iWifiTZ = iValue;
+                                    Console.WriteLine("OK ({0})", m_iWifiTZ);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("WifiDST") == 0)
+                            {
+                                Console.Write("Processing WifiDST key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigWifiDST = m_WifiDST = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_WifiDST);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("SMTPAddr") == 0)
+                            {
+                                Console.Write("Processing SMTPAddr key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_SmtpAddr = m_OrigSmtpAddr = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("SMTPAuth") == 0)
+                            {
+                                Console.Write("Processing SMTPAuth key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigSmtpAuth = m_SmtpAuth = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_SmtpAuth);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("SMTPSSL") == 0)
+                            {
+                                Console.Write("Processing SMTPSSL key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigSmtpSsl = m_SmtpSsl = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_SmtpSsl);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("SMTPPort") == 0)
+                            {
+                                Console.Write("Processing SMTPPort key ... ");
+                                if (tryResult && iValue >= 0 && iValue <= ushort.MaxValue)
+                                {
+                                    m_iOrigSmtpPort = m_iSmtpPort = iValue;
+                                    Console.WriteLine("OK ({0})", m_iSmtpPort);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("SMTPUser") == 0)
+                            {
+                                Console.Write("Processing SMTPUser key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_SmtpUser = m_OrigSmtpUser = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("SMTPPw") == 0)
+                            {
+                                Console.Write("Processing SMTPPw key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_SmtpPw = m_OrigSmtpPw = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("Subject") == 0)
+                            {
+                                Console.Write("Processing Subject key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_Subject = m_OrigSubject = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("MailFrom") == 0)
+                            {
+                                Console.Write("Processing MailFrom key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_MailFrom = m_OrigMailFrom = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("FTPAddr") == 0)
+                            {
+                                Console.Write("Processing FTPAddr key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_FtpAddr = m_OrigFtpAddr = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("FTPUser") == 0)
+                            {
+                                Console.Write("Processing FTPUser key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_FtpUser = m_OrigFtpUser = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("FTPPw") == 0)
+                            {
+                                Console.Write("Processing FTPPw key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_FtpPw = m_OrigFtpPw = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("FTPUseSingle") == 0)
+                            {
+                                Console.Write("Processing FTPUseSingle key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigFtpUseSingleFilename = m_FtpUseSingleFilename = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_FtpUseSingleFilename);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("FTPSingleName") == 0)
+                            {
+                                Console.Write("Processing FTPSingleName key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_FtpSingleFilename = m_OrigFtpSingleFilename = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("FTPPath") == 0)
+                            {
+                                Console.Write("Processing FTPPath key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_FtpPath = m_OrigFtpPath = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("UDPAddr") == 0)
+                            {
+                                Console.Write("Processing UDPAddr key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_UdpAddr = m_OrigUdpAddr = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("UDPPort") == 0)
+                            {
+                                Console.Write("Processing UDPPort key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_UdpPort = m_OrigUdpPort = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("UDPKey") == 0)
+                            {
+                                Console.Write("Processing UDPKey key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_UdpKey = m_OrigUdpKey = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("CotaCycle") == 0)
+                            {
+                                Console.Write("Processing CotaCycle key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(CotaUpdateCycle), iValue))
+                                {
+                                    m_OrigCotaCycle = m_CotaCycle = (CotaUpdateCycle)iValue;
+                                    Console.WriteLine("OK ({0})", m_CotaCycle);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value",e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("CotaAddr") == 0)
+                            {
+                                Console.Write("Processing CotaAddr key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_CotaAddr = m_OrigCotaAddr = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("CotaUser") == 0)
+                            {
+                                Console.Write("Processing CotaUser key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_CotaUser = m_OrigCotaUser = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("CotaPw") == 0)
+                            {
+                                Console.Write("Processing CotaPw key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_CotaPw = m_OrigCotaPw = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("CotaSN") == 0)
+                            {
+                                Console.Write("Processing CotaSN key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_CotaSN = m_OrigCotaSN = e.Value;
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else if (e.Key.CompareTo("UseM2MCloud") == 0)
+                            {
+                                Console.Write("Processing UseM2MCloud key ... ");
+                                if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
+                                {
+                                    m_OrigUseM2MCloud = m_UseM2MCloud = (TriBool)iValue;
+                                    Console.WriteLine("OK ({0})", m_UseM2MCloud);
+                                }
+                                else
+                                {
+                                    Console.WriteLine("{0} is an illegal value", e.Value);
+                                }
+                            }
+                            else if (e.Key.CompareTo("RcptAddress") == 0)
+                            {
+                                Console.Write("Processing RcptAddress key ... ");
+                                if (e.Value != null)
+                                {
+                                    m_RcptList.Add(e.Value);
+                                    m_OrigRcptList.Add(e.Value);
+                                    Console.WriteLine("OK");
+                                }
+                                else
+                                {
+                                    Console.WriteLine("null");
+                                }
+                            }
+                            else
+                            {
+                                Console.WriteLine("Unknown key");
                             }
-                        }
-                        else if (e.Key.CompareTo("TriggerMode") == 0)
-                        {
-                            Console.Write("Processing TriggerMode key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriggerMode), iValue))
-                            {
-                                m_OrigTriggerMode = m_TriggerMode = (TriggerMode)iValue;
-                                Console.WriteLine("OK ({0})", m_TriggerMode);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TriggerDelay") == 0)
-                        {
-                            Console.Write("Processing TriggerDelay key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 1439)
-                            {
-                                m_iOrigDelayHr = m_iDelayHr = iValue / 60;
-                                m_iOrigDelayMin = m_iDelayMin = iValue % 60;
-                                Console.WriteLine("OK ({0} = {1}:{2})", iValue, m_iDelayHr, m_iDelayMin);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("SensorID") == 0)
-                        {
-                            Console.Write("Processing SensorID key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(WirelessSensorIDs), iValue))
-                            {
-                                m_OrigSensorID = m_SensorID = (WirelessSensorIDs)iValue;
-                                Console.WriteLine("OK ({0})", m_SensorID);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("DeviceType") == 0)
-                        {
-                            Console.Write("Processing DeviceType key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(DeviceTypes), iValue))
-                            {
-                                m_OrigDeviceType = m_DeviceType = (DeviceTypes)iValue;
-                                Console.WriteLine("OK ({0})", m_DeviceType);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TLMode") == 0)
-                        {
-                            Console.Write("Processing TLMode key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TLMode), iValue))
-                            {
-                                m_OrigTLMode = m_TLMode = (TLMode)iValue;
-                                Console.WriteLine("OK ({0})", m_TLMode);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TLIntervalHour") == 0)
-                        {
-                            Console.Write("Processing TLIntervalHour key ... ");
-                            if (tryResult && iValue >= 1 && iValue <= 12)
-                            {
-                                m_iOrigTLIntervalHr = m_iTLIntervalHr = iValue;
-                                Console.WriteLine("OK ({0})", m_iTLIntervalHr);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TLIntervalMin") == 0)
-                        {
-                            Console.Write("Processing TLIntervalMin key ... ");
-                            if (tryResult && (iValue == 10 || iValue == 20 || iValue == 30))
-                            {
-                                m_iOrigTLIntervalMin = m_iTLIntervalMin = iValue;
-                                Console.WriteLine("OK ({0})", m_iTLIntervalMin);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TLStartSpec") == 0)
-                        {
-                            Console.Write("Processing TLStartSpec key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigTLStartSpec = m_TLStartSpec = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_TLStartSpec);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TLStartDay") == 0)
-                        {
-                            Console.Write("Processing TLStartDay key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 6)
-                            {
-                                m_iOrigTLStartDay = m_iTLStartDay = iValue;
-                                Console.WriteLine("OK ({0})", m_iTLStartDay);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TLStartHour") == 0)
-                        {
-                            Console.Write("Processing TLStartHour key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 23)
-                            {
-                                m_iOrigTLStartHour = m_iTLStartHour = iValue;
-                                Console.WriteLine("OK ({0})", m_iTLStartHour);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TLStartMin") == 0)
-                        {
-                            Console.Write("Processing TLStartMin key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 59)
-                            {
-                                m_iOrigTLStartMin = m_iTLStartMin = iValue;
-                                Console.WriteLine("OK ({0})", m_iTLStartMin);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TriggerEmailType") == 0)
-                        {
-                            Console.Write("Processing TriggerEmailType key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriggerEmailType), iValue))
-                            {
-                                m_OrigTriggerEmailType = m_TriggerEmailType = (TriggerEmailType)iValue;
-                                Console.WriteLine("OK ({0})", m_TriggerEmailType);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("EmailFmt") == 0)
-                        {
-                            Console.Write("Processing EmailFmt key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(EmailFmt), iValue))
-                            {
-                                m_OrigEmailFormat = m_EmailFormat = (EmailFmt)iValue;
-                                Console.WriteLine("OK ({0})", m_EmailFormat);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("StatEmail") == 0)
-                        {
-                            Console.Write("Processing StatEmail key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(StatEmail), iValue))
-                            {
-                                m_OrigStatEmail = m_StatEmail = (StatEmail)iValue;
-                                Console.WriteLine("OK ({0})", m_StatEmail);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("StatHour") == 0)
-                        {
-                            Console.Write("Processing StatHour key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 23)
-                            {
-                                m_iOrigStatHour = m_iStatHour = iValue;
-                                Console.WriteLine("OK ({0})", m_iStatHour);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("StatDay") == 0)
-                        {
-                            Console.Write("Processing StatDay key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 6)
-                            {
-                                m_iOrigStatDay = m_iStatDay = iValue;
-                                Console.WriteLine("OK ({0})", m_iStatDay);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("LED") == 0)
-                        {
-                            Console.Write("Processing LED key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigLedIndicator = m_LedIndicator = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_LedIndicator);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("QChan") == 0)
-                        {
-                            Console.Write("Processing QChan key ... ");
-                            if (tryResult && iValue >= 1 && iValue <= 1920)
-                            {
-                                m_iQualtronChannelNum = m_iOrigQualtronChannelNum = iValue;
-                                Console.WriteLine("OK ({0})", m_iQualtronChannelNum);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("BridgeTimeout") == 0)
-                        {
-                            Console.Write("Processing BridgeTimeout key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 600)
-                            {
-                                m_iBridgeTimeout = m_iOrigBridgeTimeout = iValue;
-                                Console.WriteLine("OK ({0})", m_iBridgeTimeout);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("StartupEmail") == 0)
-                        {
-                            Console.Write("Processing StartupEmail key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigStartupEmail = m_StartupEmail = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_StartupEmail);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("TrigCamDisable") == 0)
-                        {
-                            Console.Write("Processing TrigCamDisable key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TrigCamDisable), iValue))
-                            {
-                                m_OrigTrigCamDisable = m_TrigCamDisable = (TrigCamDisable)iValue;
-                                Console.WriteLine("OK ({0})", m_TrigCamDisable);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("PeriphPower") == 0)
-                        {
-                            Console.Write("Processing PeriphPowerStartup key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigPeriphPowerOnStartup = m_PeriphPowerOnStartup = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_PeriphPowerOnStartup);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("CameraID") == 0)
-                        {
-                            Console.Write("Processing CameraID key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 99)
-                            {
-                                m_iOrigCameraID = m_iCameraID = iValue;
-                                Console.WriteLine("OK ({0})", m_iCameraID);
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("AGCTime") == 0)
-                        {
-                            Console.Write("Processing AGCTime key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= 6000)
-                            {
-                                m_iOrigAgcTimeMs = m_iAgcTimeMs = iValue;
-                                Console.WriteLine("OK ({0})", m_iAgcTimeMs);
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("MinBattery") == 0)
-                        {
-                            Console.Write("Processing MinBattery key ... ");
-                            if (tryResult && iValue >= 100 && iValue <= 119)
-                            {
-                                m_iOrigMinTenthVolts = m_iMinTenthVolts = iValue;
-                                Console.WriteLine("OK ({0})", m_iMinTenthVolts);
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("ImageRes") == 0)
-                        {
-                            Console.Write("Processing ImageRes key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(ImageResolution), iValue))
-                            {
-                                m_OrigImageRes = m_ImageRes = (ImageResolution)iValue;
-                                Console.WriteLine("OK ({0})", m_ImageRes);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("DvrVidMode") == 0)
-                        {
-                            Console.Write("Processing DvrVidMode key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(DvrVideoDurationMode), iValue))
-                            {
-                                m_OrigDvrVidDurationMode = m_DvrVidDurationMode = (DvrVideoDurationMode)iValue;
-                                Console.WriteLine("OK ({0})", m_DvrVidDurationMode);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("DvrVidDuration") == 0)
-                        {
-                            Console.Write("Processing DvrVidDuration key ... ");
-                            if (tryResult && iValue >= 30 && iValue <= 600)
-                            {
-                                m_iOrigDvrVidDurationMin = m_iDvrVidDurationMin = iValue / 60;
-                                m_iOrigDvrVidDurationSec = m_iDvrVidDurationSec = iValue % 60;
-                                Console.WriteLine("OK ({0} = {1}:{2})", iValue, m_iDvrVidDurationMin, m_iDvrVidDurationSec);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if ( e.Key.CompareTo("DvrVidFps") == 0)
-                        {
-                            Console.Write("Processing DvrVidFps key ... ");
-                            if (tryResult && iValue >= 5 && iValue <= 30)
-                            {
-                                m_iOrigDvrVidFps = m_iDvrVidFps = iValue;
-                                Console.WriteLine("OK ({0})", m_iDvrVidFps);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("DvrVidFormat") == 0)
-                        {
-                            Console.Write("Processing DvrVidFormat key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(DvrVideoFormat), iValue))
-                            {
-                                m_OrigDvrVidFormat = m_DvrVidFormat = (DvrVideoFormat)iValue;
-                                Console.WriteLine("OK ({0})", m_DvrVidFormat);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("CameraDescrip") == 0)
-                        {
-                            Console.Write("Processing CameraDescrip key ... ");
-                            if (e.Value != null)
-                            {
-                                m_CameraDescrip = m_OrigCameraDescrip = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("CameraAddress") == 0)
-                        {
-                            Console.Write("Processing CameraAddress key ... ");
-                            if (e.Value != null)
-                            {
-                                m_CamAddress = m_OrigCamAddress = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("GatewayAddress") == 0)
-                        {
-                            Console.Write("Processing GatewayAddress key ... ");
-                            if (e.Value != null)
-                            {
-                                m_GatewayAddress = m_OrigGatewayAddress = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("CloudAddress") == 0)
-                        {
-                            Console.Write("Processing CloudAddress key ... ");
-                            if (e.Value != null)
-                            {
-                                m_CloudAddress = m_OrigCloudAddress = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("TxpFtp") == 0)
-                        {
-                            Console.Write("Processing TxpFtp key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigTxProtocolFtp = m_TxProtocolFtp = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_TxProtocolFtp);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("APNAddr") == 0)
-                        {
-                            Console.Write("Processing APNAddr key ... ");
-                            if (e.Value != null)
-                            {
-                                m_ApnAddr = m_OrigApnAddr = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("APNUser") == 0)
-                        {
-                            Console.Write("Processing APNUser key ... ");
-                            if (e.Value != null)
-                            {
-                                m_ApnUser = m_OrigApnUser = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("APNPw") == 0)
-                        {
-                            Console.Write("Processing APNPw key ... ");
-                            if (e.Value != null)
-                            {
-                                m_ApnPw = m_OrigApnPw = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("WifiSSID") == 0)
-                        {
-                            Console.Write("Processing WifiSSID key ... ");
-                            if (e.Value != null)
-                            {
-                                m_WifiSSID = m_OrigWifiSSID = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("WifiSecurity") == 0)
-                        {
-                            Console.Write("Processing WifiSecurity key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(WifiSecurityMode), iValue))
-                            {
-                                m_OrigWifiSecurity = m_WifiSecurity = (WifiSecurityMode)iValue;
-                                Console.WriteLine("OK ({0})", m_WifiSecurity);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value",e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("WifiKey") == 0)
-                        {
-                            Console.Write("Processing WifiKey key ... ");
-                            if (e.Value != null)
-                            {
-                                m_WifiKey = m_OrigWifiKey = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("WifiTimeServ1") == 0)
-                        {
-                            Console.Write("Processing WifiTimeServ1 key ... ");
-                            if (e.Value != null)
-                            {
-                                m_WifiTimeServer1 = m_OrigWifiTimeServer1 = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("WifiTimeServ2") == 0)
-                        {
-                            Console.Write("Processing WifiTimeServ2 key ... ");
-                            if (e.Value != null)
-                            {
-                                m_WifiTimeServer2 = m_OrigWifiTimeServer2 = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("WifiTZ") == 0)
-                        {
-                            Console.Write("Processing WifiTZ key ... ");
-                            if (tryResult && iValue >= -12 && iValue <= 12)
-                            {
-                                m_iOrigWifiTZ = m_iWifiTZ = iValue;
-                                Console.WriteLine("OK ({0})", m_iWifiTZ);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("WifiDST") == 0)
-                        {
-                            Console.Write("Processing WifiDST key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigWifiDST = m_WifiDST = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_WifiDST);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("SMTPAddr") == 0)
-                        {
-                            Console.Write("Processing SMTPAddr key ... ");
-                            if (e.Value != null)
-                            {
-                                m_SmtpAddr = m_OrigSmtpAddr = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("SMTPAuth") == 0)
-                        {
-                            Console.Write("Processing SMTPAuth key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigSmtpAuth = m_SmtpAuth = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_SmtpAuth);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("SMTPSSL") == 0)
-                        {
-                            Console.Write("Processing SMTPSSL key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigSmtpSsl = m_SmtpSsl = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_SmtpSsl);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("SMTPPort") == 0)
-                        {
-                            Console.Write("Processing SMTPPort key ... ");
-                            if (tryResult && iValue >= 0 && iValue <= ushort.MaxValue)
-                            {
-                                m_iOrigSmtpPort = m_iSmtpPort = iValue;
-                                Console.WriteLine("OK ({0})", m_iSmtpPort);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("SMTPUser") == 0)
-                        {
-                            Console.Write("Processing SMTPUser key ... ");
-                            if (e.Value != null)
-                            {
-                                m_SmtpUser = m_OrigSmtpUser = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("SMTPPw") == 0)
-                        {
-                            Console.Write("Processing SMTPPw key ... ");
-                            if (e.Value != null)
-                            {
-                                m_SmtpPw = m_OrigSmtpPw = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("Subject") == 0)
-                        {
-                            Console.Write("Processing Subject key ... ");
-                            if (e.Value != null)
-                            {
-                                m_Subject = m_OrigSubject = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("MailFrom") == 0)
-                        {
-                            Console.Write("Processing MailFrom key ... ");
-                            if (e.Value != null)
-                            {
-                                m_MailFrom = m_OrigMailFrom = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("FTPAddr") == 0)
-                        {
-                            Console.Write("Processing FTPAddr key ... ");
-                            if (e.Value != null)
-                            {
-                                m_FtpAddr = m_OrigFtpAddr = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("FTPUser") == 0)
-                        {
-                            Console.Write("Processing FTPUser key ... ");
-                            if (e.Value != null)
-                            {
-                                m_FtpUser = m_OrigFtpUser = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("FTPPw") == 0)
-                        {
-                            Console.Write("Processing FTPPw key ... ");
-                            if (e.Value != null)
-                            {
-                                m_FtpPw = m_OrigFtpPw = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("FTPUseSingle") == 0)
-                        {
-                            Console.Write("Processing FTPUseSingle key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigFtpUseSingleFilename = m_FtpUseSingleFilename = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_FtpUseSingleFilename);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("FTPSingleName") == 0)
-                        {
-                            Console.Write("Processing FTPSingleName key ... ");
-                            if (e.Value != null)
-                            {
-                                m_FtpSingleFilename = m_OrigFtpSingleFilename = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("FTPPath") == 0)
-                        {
-                            Console.Write("Processing FTPPath key ... ");
-                            if (e.Value != null)
-                            {
-                                m_FtpPath = m_OrigFtpPath = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("UDPAddr") == 0)
-                        {
-                            Console.Write("Processing UDPAddr key ... ");
-                            if (e.Value != null)
-                            {
-                                m_UdpAddr = m_OrigUdpAddr = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("UDPPort") == 0)
-                        {
-                            Console.Write("Processing UDPPort key ... ");
-                            if (e.Value != null)
-                            {
-                                m_UdpPort = m_OrigUdpPort = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("UDPKey") == 0)
-                        {
-                            Console.Write("Processing UDPKey key ... ");
-                            if (e.Value != null)
-                            {
-                                m_UdpKey = m_OrigUdpKey = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("CotaCycle") == 0)
-                        {
-                            Console.Write("Processing CotaCycle key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(CotaUpdateCycle), iValue))
-                            {
-                                m_OrigCotaCycle = m_CotaCycle = (CotaUpdateCycle)iValue;
-                                Console.WriteLine("OK ({0})", m_CotaCycle);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value",e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("CotaAddr") == 0)
-                        {
-                            Console.Write("Processing CotaAddr key ... ");
-                            if (e.Value != null)
-                            {
-                                m_CotaAddr = m_OrigCotaAddr = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("CotaUser") == 0)
-                        {
-                            Console.Write("Processing CotaUser key ... ");
-                            if (e.Value != null)
-                            {
-                                m_CotaUser = m_OrigCotaUser = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("CotaPw") == 0)
-                        {
-                            Console.Write("Processing CotaPw key ... ");
-                            if (e.Value != null)
-                            {
-                                m_CotaPw = m_OrigCotaPw = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("CotaSN") == 0)
-                        {
-                            Console.Write("Processing CotaSN key ... ");
-                            if (e.Value != null)
-                            {
-                                m_CotaSN = m_OrigCotaSN = e.Value;
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else if (e.Key.CompareTo("UseM2MCloud") == 0)
-                        {
-                            Console.Write("Processing UseM2MCloud key ... ");
-                            if (tryResult && Enum.IsDefined(typeof(TriBool), iValue))
-                            {
-                                m_OrigUseM2MCloud = m_UseM2MCloud = (TriBool)iValue;
-                                Console.WriteLine("OK ({0})", m_UseM2MCloud);
-                            }
-                            else
-                            {
-                                Console.WriteLine("{0} is an illegal value", e.Value);
-                            }
-                        }
-                        else if (e.Key.CompareTo("RcptAddress") == 0)
-                        {
-                            Console.Write("Processing RcptAddress key ... ");
-                            if (e.Value != null)
-                            {
-                                m_RcptList.Add(e.Value);
-                                m_OrigRcptList.Add(e.Value);
-                                Console.WriteLine("OK");
-                            }
-                            else
-                            {
-                                Console.WriteLine("null");
-                            }
-                        }
-                        else
-                        {
-                            Console.WriteLine("Unknown key");
                         }
                     }
                 }
             }
-            CfgStream.Close();
-            Application.UseWaitCursor = false;
-            Application.DoEvents();
+            finally
+            {
+                CfgStream.Close();
+                Application.UseWaitCursor = false;
+                Application.DoEvents();
+            }
             return true;
         }
 

@@ -305,6 +305,10 @@ namespace DraroRio
                         RemoteRaptorInfo.m_SubdirName = SubDirName;
                         RemoteRaptorInfo.m_LiteralRaptorCfgName = fileName;
                         StreamReader strmCfgFile = OpenRemoteFileStream(SubDirName, fileName);
+                        if (strmCfgFile == null)
+                        {
+                            continue;
+                        }
                         ConfigFile cf = new ConfigFile();
                         RemoteRaptorInfo.m_CamDescrip = cf.ReadConfigValue(strmCfgFile, "CameraDescrip");
                         strmCfgFile.Close();
@@ -323,7 +327,15 @@ namespace DraroRio
             req.Method = WebRequestMethods.Ftp.DownloadFile;
             req.Credentials = m_FtpNetworkCredential;
 
-            FtpWebResponse response = (FtpWebResponse)req.GetResponse();
+            FtpWebResponse response;
+            try
+            {
+                response = (FtpWebResponse)req.GetResponse();
+            }
+            catch (WebException)
+            {
+                return null;
+            }
             if (response == null)
             {
                 return null;
@@ -442,7 +454,7 @@ namespace DraroRio
             {
                 strmTmpFile = new StreamWriter(tmpFile);
             }
-            catch (IOException e)
+            catch (Exception e)
             {
                 m_strErr = e.Message;
                 response.Close();
