@@ -1,13 +1,7 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using System.Data;
-using DraroRio;
-
-using System.Text;
 using System.IO;
-using GraphicGrid;
-
 using System.Net;
 
 namespace DraroRio
