@@ -204,8 +204,8 @@ namespace DraroRio
             // The server and credentials are stored only once the URI is valid, so a failed call
             // keeps the previous settings.
             m_FtpServer = uri;
-            m_FtpUser = string.Copy(strUser); ;
-            m_FtpPw = string.Copy(strPw); ;
+            m_FtpUser = string.Copy(strUser);
+            m_FtpPw = string.Copy(strPw);
             m_FtpNetworkCredential = new NetworkCredential(m_FtpUser, m_FtpPw);
             m_strErr = "OK";
             return true;        
@@ -458,7 +458,6 @@ namespace DraroRio
             Console.WriteLine("Downloading ...");
 
             string strTmp = strmFile.ReadToEnd();
-            System.Text.Encoding.UTF8.GetBytes(strTmp);
 
             strmTmpFile.Write(strTmp);
 
