@@ -169,8 +169,8 @@ namespace DraroRio
 
         public ArrayList m_OrigRcptList;
 
-        private string m_strConfigPath1a = Path.Combine("PIX", "SYSTEM");
-        private string m_strConfigPath1b = Path.Combine("PIX", "IMAGES");
+        private string m_strSystemFolder = Path.Combine("PIX", "SYSTEM");
+        private string m_strImagesFolder = Path.Combine("PIX", "IMAGES");
         private string m_strConfigFileName = Path.Combine("PIX", "SYSTEM", "Raptor.cfg");
         public ArrayList m_strRemovableDriveList;
         public bool m_bConfigLinkedToFlashDrive;
@@ -757,8 +757,8 @@ namespace DraroRio
                             else if (e.Key.CompareTo("Schedule") == 0)
                             {
                                 Console.Write("Processing Schedule key ... ");
-                                ArrayList X = ParseValuesInt(e.Value);
-                                int[] parray = (int[])(X.ToArray(typeof(int)));
+                                ArrayList values = ParseValuesInt(e.Value);
+                                int[] parray = (int[])values.ToArray(typeof(int));
                                 if (parray.Length < 4)
                                 {
                                     Console.WriteLine("{0} is an illegal string", e.Value);
@@ -1742,12 +1742,12 @@ namespace DraroRio
            }
 
            /* Force the path to exist */
-           string strFullPath1a = string.Format("{0}{1}",m_strCurrentRemovableDrive,m_strConfigPath1a);
-           System.IO.Directory.CreateDirectory(strFullPath1a);
-           Console.WriteLine("{0} was created at {1}",strFullPath1a,System.IO.Directory.GetCreationTime(strFullPath1a));
-           string strFullPath1b = string.Format("{0}{1}", m_strCurrentRemovableDrive, m_strConfigPath1b);
-           System.IO.Directory.CreateDirectory(strFullPath1b);
-           Console.WriteLine("{0} was created at {1}", strFullPath1b, System.IO.Directory.GetCreationTime(strFullPath1b));
+           string strFullSystemFolder = string.Format("{0}{1}",m_strCurrentRemovableDrive,m_strSystemFolder);
+           System.IO.Directory.CreateDirectory(strFullSystemFolder);
+           Console.WriteLine("{0} was created at {1}",strFullSystemFolder,System.IO.Directory.GetCreationTime(strFullSystemFolder));
+           string strFullImagesFolder = string.Format("{0}{1}", m_strCurrentRemovableDrive, m_strImagesFolder);
+           System.IO.Directory.CreateDirectory(strFullImagesFolder);
+           Console.WriteLine("{0} was created at {1}", strFullImagesFolder, System.IO.Directory.GetCreationTime(strFullImagesFolder));
             /* Open a file stream with the path */
             System.IO.StreamWriter objStreamWriter = new System.IO.StreamWriter(m_strCurrentRemovableFilePath);
             if (!WriteConfigFileData(objStreamWriter))
@@ -1865,9 +1865,9 @@ namespace DraroRio
             CipherWrite(CfgStream, "TLIntervalHour", m_iTLIntervalHr, iOffset++);
             CipherWrite(CfgStream, "TLIntervalMin", m_iTLIntervalMin, iOffset++);
             CipherWrite(CfgStream, "TLStartSpec", (int)m_TLStartSpec, iOffset++);
-            CipherWrite(CfgStream, "TLStartDay", (int)m_iTLStartDay, iOffset++);
-            CipherWrite(CfgStream, "TLStartHour", (int)m_iTLStartHour, iOffset++);
-            CipherWrite(CfgStream, "TLStartMin", (int)m_iTLStartMin, iOffset++);
+            CipherWrite(CfgStream, "TLStartDay", m_iTLStartDay, iOffset++);
+            CipherWrite(CfgStream, "TLStartHour", m_iTLStartHour, iOffset++);
+            CipherWrite(CfgStream, "TLStartMin", m_iTLStartMin, iOffset++);
             CipherWrite(CfgStream, "TriggerEmailType", (int)m_TriggerEmailType, iOffset++);
             CipherWrite(CfgStream, "EmailFmt", (int)m_EmailFormat, iOffset++);
             CipherWrite(CfgStream, "StatEmail", (int)m_StatEmail, iOffset++);
@@ -1925,9 +1925,9 @@ namespace DraroRio
             CipherWrite(CfgStream, "****CotaPw", m_UseM2MCloud == TriBool.True ? "" : m_CotaPw, iOffset++);
             CipherWrite(CfgStream, "CotaSN", m_CotaSN, iOffset++);
             CipherWrite(CfgStream, "UseM2MCloud", (int)m_UseM2MCloud, iOffset++);
-            foreach (string E in m_RcptList)
+            foreach (string strRcpt in m_RcptList)
             {
-                CipherWrite(CfgStream, "RcptAddress", E, iOffset++);
+                CipherWrite(CfgStream, "RcptAddress", strRcpt, iOffset++);
             }
 
             CfgStream.Close();
@@ -1956,7 +1956,7 @@ namespace DraroRio
         {
             DialogResult drResult;
             bool bResult = false;
-            string tmpString = null;
+            string strDrive = null;
 
             FindRemovableDrives();
             if (m_strRemovableDriveList.Count > 0 && strDriveReq == null)
@@ -1967,7 +1967,7 @@ namespace DraroRio
                     drResult = MessageBox.Show("Multiple removable drives found.\r\nLoad Config from Removable Drive?", "Config", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (drResult == DialogResult.Yes)
                     {
-                        tmpString = PromptUserToSelectDrive();
+                        strDrive = PromptUserToSelectDrive();
                     }
                 }
                 else
@@ -1975,22 +1975,22 @@ namespace DraroRio
                     drResult = MessageBox.Show("Removable drive found.\r\nLoad Config from Removable Drive?", "Config", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (drResult == DialogResult.Yes)
                     {
-                        tmpString = (string)m_strRemovableDriveList[0];
+                        strDrive = (string)m_strRemovableDriveList[0];
                     }
                 }
             }
             else
             {
                 /* no user auto confirm */
-                tmpString = strDriveReq;
+                strDrive = strDriveReq;
             }
-            if (tmpString != null)
+            if (strDrive != null)
             {
-                string strCandidate = string.Format("{0}{1}",tmpString,m_strConfigFileName);
+                string strCandidate = string.Format("{0}{1}",strDrive,m_strConfigFileName);
                 Console.WriteLine("Testing {0} ... ", strCandidate);
                 if (System.IO.File.Exists(strCandidate))
                 {
-                    m_strCurrentRemovableDrive = tmpString;
+                    m_strCurrentRemovableDrive = strDrive;
                     m_strCurrentRemovableFilePath = strCandidate;
                     Console.WriteLine("File found");
                     DirtyFileState();
@@ -2006,7 +2006,7 @@ namespace DraroRio
                 }
                 else
                 {
-                    Console.WriteLine("Config file on {0} read successfully", tmpString);
+                    Console.WriteLine("Config file on {0} read successfully", strDrive);
                 }
             }
             m_bConfigLinkedToFlashDrive = bResult;
