@@ -63,7 +63,7 @@ namespace DraroRio.Tests
             cf.m_bScheduleTable[0, 0] = true;
             cf.m_bScheduleTable[3, 15] = true;
             cf.m_bScheduleTable[3, 16] = true;
-            cf.m_bScheduleTable[6, 47] = true;
+            cf.m_bScheduleTable[6, ConfigFile.SCHED_PERIODS - 1] = true;
             string[] lines = Saved(cf);
             Assert.Contains("Schedule=0,0,0,1", lines);
             Assert.Contains("Schedule=3,0,1,32768", lines);

@@ -99,7 +99,7 @@ namespace DraroRio.Tests
                 GraphicGrid.GraphicGrid grid = form.m_ScheduleGrid;
                 Assert.Same(form.m_Config.m_bScheduleTable, grid.Table);
                 MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
-                int x = 40 + (int)((grid.Width - 41) * 10.5 / 48);
+                int x = 40 + (int)((grid.Width - 41) * 10.5 / ConfigFile.SCHED_PERIODS);
                 int y = 18 + (int)((grid.Height - 19) * 2.5 / 7);
                 MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
 
